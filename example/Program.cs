@@ -118,39 +118,18 @@ public class Scene
         int frames = 1;
         switch (words.FirstOrDefault())
         {
-            case "mouse" when words.Length == 3 && float.TryParse(argument, out var x) && float.TryParse(words[2], out var z):
-                Input.mousePosition = new(x, z, 0f);
-                break;
-            case "hold" when keysAndButtons.Contains(argument):
-                Input.Hold(argument);
-                break;
-            case "release" when keysAndButtons.Contains(argument):
-                Input.Release(argument);
-                break;
-            case "frames" when int.TryParse(argument, out frames):
-                break;
-            case "build" when int.TryParse(argument, out var index) && index is >= 0 and <= 2:
-                signPlacing.EnterBuildMode(index);
-                break;
-            case "go":
-                player.Go();
-                break;
-            case "restart":
-                player.Restart();
-                break;
-            case "next" when nextLevelButton.activeInHierarchy:
-                levelManager.NextLevel();
-                break;
-            case "next":
-                return "the next-level button is hidden";
-            case "exit":
-                levelManager.ExitGame();
-                break;
-            case "press":
-                door.buttonsPressed--;
-                break;
-            default:
-                return "unknown command or bad number: " + line;
+            case "mouse" when words.Length == 3 && float.TryParse(argument, out var x) && float.TryParse(words[2], out var z): Input.mousePosition = new(x, z, 0f); break;
+            case "hold" when keysAndButtons.Contains(argument): Input.Hold(argument); break;
+            case "release" when keysAndButtons.Contains(argument): Input.Release(argument); break;
+            case "frames" when int.TryParse(argument, out frames): break;
+            case "build" when int.TryParse(argument, out var index) && index is >= 0 and <= 2: signPlacing.EnterBuildMode(index); break;
+            case "go": player.Go(); break;
+            case "restart": player.Restart(); break;
+            case "next" when nextLevelButton.activeInHierarchy: levelManager.NextLevel(); break;
+            case "next": return "the next-level button is hidden";
+            case "exit": levelManager.ExitGame(); break;
+            case "press": door.buttonsPressed--; break;
+            default: return "unknown command or bad number: " + line;
         }
         // The program ends at the frame that quitting is asked in.
         for (int i = 0; i < Math.Max(frames, 1) && !Application.quitAsked; i++)

@@ -1,6 +1,5 @@
-// A plain stand-in for the Unity engine, so that the scripts in src/ run outside it: only the members that
-// src/ and the example call. The host (example/Program.cs) builds the scene and calls Engine.Step once a
-// frame. No rendering, sound or collision response.
+// A plain stand-in for the Unity engine, so that the scripts in src/ run outside it: only what src/ and the
+// example call. The host builds the scene and calls Engine.Step each frame. No rendering or collisions.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -23,7 +22,6 @@ namespace UnityEngine
         public static Quaternion identity => default;
     }
 
-    // Gizmos draw nothing, so colours carry no value.
     public struct Color
     {
         public static readonly Color red, green;
