@@ -14,10 +14,10 @@ public class Scene
     static readonly string[] keysAndButtons = { "Escape", "Q", "P", "A", "Fire1", "Fire2" };
     static readonly Vector3 up = new(0f, 0.5f, 0f);
 
-    public readonly Player player;
-    public readonly SignPlacing signPlacing;
-    public readonly LevelManager levelManager;
-    public readonly DoorController door;
+    readonly Player player;
+    readonly SignPlacing signPlacing;
+    readonly LevelManager levelManager;
+    readonly DoorController door;
     public readonly Animator whiteFlash;
     readonly BlueprintSign ghost;
     readonly Transform signs;
