@@ -29,8 +29,8 @@ public class Scene
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Engine.Reset();
         LayerMask.names = new[] { "Default", "Ground", "Player", "Sign" };
-        int ground = LayerMask.NameToLayer("Ground"), sign = LayerMask.NameToLayer("Sign");
-        LayerMask playerMask = 1 << LayerMask.NameToLayer("Player");
+        int ground = LayerMask.NameToLayer("Ground"), sign = LayerMask.NameToLayer("Sign"), playerLayer = LayerMask.NameToLayer("Player");
+        LayerMask playerMask = 1 << playerLayer;
 
         // Prefabs wait under an inactive holder, so they never run.
         var prefabs = Make("Prefabs");
@@ -64,7 +64,7 @@ public class Scene
         door = doorObject.AddComponent<DoorController>();
         (door.door, door.buttonsPressed) = (doorObject.AddComponent<Animator>(), 2);
 
-        var playerObject = Make("Player", new(0f, 0.5f, 0.5f), null, LayerMask.NameToLayer("Player"));
+        var playerObject = Make("Player", new(0f, 0.5f, 0.5f), null, playerLayer);
         player = playerObject.AddComponent<Player>();
         player.characterController = playerObject.AddComponent<CharacterController>();
         player.characterController.size = new(0.4f, 1f, 0.4f);
