@@ -44,7 +44,7 @@ public class LTile : MonoBehaviour
                 player.characterController.enabled = false;
                 player.transform.position = transform.position + offset;
                 player.characterController.enabled = true;
-                player.GetComponent<Player>().ChangeDirection(outDirection);
+                player.ChangeDirection(outDirection);
                 // Detection pauses for 0.2 seconds so the player, now standing on the tile, is not
                 // turned again on the next frame.
                 StartCoroutine(ActivatePad());

@@ -44,7 +44,7 @@ public class Sign : MonoBehaviour
             player.characterController.enabled = true;
             // The player is centred on the sign before turning so the new path lines up with the
             // grid.
-            player.GetComponent<Player>().ChangeDirection(direction);
+            player.ChangeDirection(direction);
             StartCoroutine(ActivatePad());
             playerOnSign = false;
         }
