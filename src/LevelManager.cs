@@ -25,8 +25,8 @@ public class LevelManager : MonoBehaviour
     void Update()
     {
         // The next-level button only shows while something on layerMask is inside the goal sphere.
-        bool playerOnSign = Physics.CheckSphere(transform.position + offset, checkRadius, layerMask);
-        nextLevelButton.SetActive(playerOnSign);
+        bool playerAtGoal = Physics.CheckSphere(transform.position + offset, checkRadius, layerMask);
+        nextLevelButton.SetActive(playerAtGoal);
 
         // Holding Q and P then pressing A skips straight to the next level.
         if (Input.GetKey(KeyCode.Q) && Input.GetKey(KeyCode.P) && Input.GetKeyDown(KeyCode.A))
